@@ -87,6 +87,11 @@ public class ButtonController : MonoBehaviour
     public SampleScript firebase;
 
     /// <summary>
+    /// Base address of the game's server; GetText reads the category's question list from it.
+    /// </summary>
+    public string serverUrl = "https://calreto.example/app/";
+
+    /// <summary>
     /// _index is the furthest question whose audio download has been started, ahead of
     /// currentIndex.
     /// </summary>
@@ -208,7 +213,7 @@ public class ButtonController : MonoBehaviour
     /// </summary>
     IEnumerator GetText()
     {
-        var www = UnityWebRequest.Get("https://calreto.example/app/musicItems.php?cat_id=" + catId);
+        var www = UnityWebRequest.Get(serverUrl + "musicItems.php?cat_id=" + catId);
         yield return www.SendWebRequest();
         if (www.isNetworkError || www.isHttpError)
         {
