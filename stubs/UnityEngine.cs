@@ -33,10 +33,13 @@ namespace UnityEngine
         {
             (MonoBehaviour owner, IEnumerator routine)[] waiting = coroutines.ToArray();
             MonoBehaviour[] behaviours = objects.SelectMany(o => o.components.OfType<MonoBehaviour>()).ToArray();
-            foreach (MonoBehaviour behaviour in behaviours.Where(b => b.gameObject.activeInHierarchy && started.Add(b)))
+            foreach (MonoBehaviour behaviour in behaviours)
             {
-                Send(behaviour, "Start");
-                Send(behaviour, "OnApplicationFocus", true);
+                if (behaviour.gameObject.activeInHierarchy && started.Add(behaviour))
+                {
+                    Send(behaviour, "Start");
+                    Send(behaviour, "OnApplicationFocus", true);
+                }
             }
 
             foreach (MonoBehaviour behaviour in behaviours)

@@ -58,6 +58,17 @@ public class GameTests
     private static object Record(string userId) => FirebaseDatabase.DefaultInstance.RootReference.Child("users")
         .Child(userId).Child("score").GetValueAsync().Result.Value;
 
+    /// <summary>
+    /// The level-complete panel instead of the game, one trophy, and category 1's progress back to 0.
+    /// </summary>
+    private static void AssertLevelComplete(ButtonController game)
+    {
+        Assert.True(game.LevelComplete.activeSelf);
+        Assert.False(game.GamePanel.activeSelf);
+        Assert.Equal(1, PlayerPrefs.GetInt("userCup"));
+        Assert.Equal(0, PlayerPrefs.GetInt("1", -1));
+    }
+
     [Fact]
     public void StartLoadsTheListAndAudioThenShowsQuestionOne()
     {
@@ -131,10 +142,7 @@ public class GameTests
             Assert.False(game.correctAnswerPanel.activeSelf);
         }
 
-        Assert.True(game.LevelComplete.activeSelf);
-        Assert.False(game.GamePanel.activeSelf);
-        Assert.Equal(1, PlayerPrefs.GetInt("userCup"));
-        Assert.Equal(0, PlayerPrefs.GetInt("1", -1));
+        AssertLevelComplete(game);
     }
 
     [Fact]
@@ -148,10 +156,7 @@ public class GameTests
         PlayerPrefs.SetInt("1", 5);
         game = Load(1);
         Host.Run(3);
-        Assert.True(game.LevelComplete.activeSelf);
-        Assert.False(game.GamePanel.activeSelf);
-        Assert.Equal(1, PlayerPrefs.GetInt("userCup"));
-        Assert.Equal(0, PlayerPrefs.GetInt("1", -1));
+        AssertLevelComplete(game);
     }
 
     [Fact]
