@@ -39,13 +39,12 @@ public static class GameServer
     private static void Answer(HttpListenerContext context, string folder, string url)
     {
         string path = context.Request.Url.AbsolutePath;
-        string file = Path.Combine(folder, path == "/musicItems.php"
-            ? "cat" + context.Request.QueryString["cat_id"] + ".json"
-            : Path.GetFileName(path));
-        byte[] body = null;
+        string file = Path.Combine(folder, Path.GetFileName(path));
+        byte[] body = new byte[0];
         if (path == "/musicItems.php")
         {
-            body = Encoding.UTF8.GetBytes(File.Exists(file) ? File.ReadAllText(file).Replace("{server}", url) : "[]");
+            string list = Path.Combine(folder, "cat" + context.Request.QueryString["cat_id"] + ".json");
+            body = Encoding.UTF8.GetBytes(File.Exists(list) ? File.ReadAllText(list).Replace("{server}", url) : "[]");
         }
         else if (File.Exists(file))
         {
@@ -56,6 +55,6 @@ public static class GameServer
             context.Response.StatusCode = 404;
         }
 
-        context.Response.Close(body ?? new byte[0], false);
+        context.Response.Close(body, false);
     }
 }

@@ -54,12 +54,10 @@ namespace UnityEngine
 
             foreach ((MonoBehaviour owner, IEnumerator routine) coroutine in waiting)
             {
-                if (!objects.Contains(coroutine.owner.gameObject))
-                {
-                    coroutines.Remove(coroutine);
-                }
-                else if (!(coroutine.routine.Current is CustomYieldInstruction wait && wait.keepWaiting) &&
-                         !coroutine.routine.MoveNext())
+                // A routine stops with its behaviour's object, or when it has no step left.
+                if (!objects.Contains(coroutine.owner.gameObject) ||
+                    !(coroutine.routine.Current is CustomYieldInstruction wait && wait.keepWaiting) &&
+                    !coroutine.routine.MoveNext())
                 {
                     coroutines.Remove(coroutine);
                 }
