@@ -312,9 +312,24 @@ public class ButtonController : MonoBehaviour
         }
         else
         {
-            using (www = new WWW(url))
+            using (var www = new WWW(url))
             {
                 yield return www;
+                if (www.error != null)
+                {
+                    if (tryAgain)
+                    {
+                        ErrorPanel.SetActive(true);
+                    }
+                    else
+                    {
+                        tryAgain = true;
+                        StartCoroutine(DownloadData(url, type, index));
+                    }
+
+                    yield break;
+                }
+
                 tryAgain = false;
                 if (type == "w")
                 {
@@ -354,7 +369,7 @@ public class ButtonController : MonoBehaviour
     /// </summary>
     IEnumerator DownloadOnlyOne(string url, string type, int index)
     {
-        using (www = new WWW(url))
+        using (var www = new WWW(url))
         {
             yield return www;
             if (www.error != null)
@@ -798,7 +813,7 @@ public class ButtonController : MonoBehaviour
         
         
             intentObject.Call<AndroidJavaObject>("putExtra", intentClass.GetStatic<string>("EXTRA_TEXT"), "Can YOU beat my score?");
-            intentObject.Call<AndroidJavaObject>("setType", "image/jpeg");
+            intentObject.Call<AndroidJavaObject>("setType", "image/png");
         
             AndroidJavaClass unity = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
             AndroidJavaObject currentActivity = unity.GetStatic<AndroidJavaObject>("currentActivity");

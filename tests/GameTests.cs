@@ -143,6 +143,17 @@ public class GameTests
         }
 
         AssertLevelComplete(game);
+
+        // Next while the previous question's background download is still under way.
+        game = Load(1);
+        Host.Run(2);
+        game.AllQuestion.Add(new QuestionModel("", 5, GameServer.Url + "2-1-music.wav", GameServer.Url + "2-1-whistle.wav", new string[4], 1));
+        Host.Run(8);
+        Answer(game, true);
+        game.NextButton();
+        Host.Run(3);
+        Assert.EndsWith("1-5-music.wav", game.AllQuestion[4].musicAudio1.name);
+        Assert.EndsWith("1-5-whistle.wav", game.AllQuestion[4].whistleAudio1.name);
     }
 
     [Fact]
@@ -181,6 +192,13 @@ public class GameTests
         game.AllQuestion[4] = new QuestionModel("", 4, GameServer.Url + "missing.wav", "", new string[4], 1);
         Host.Run(20);
         Assert.True(game.GamePanel.activeSelf);
+        Assert.True(game.ErrorPanel.activeSelf);
+
+        game = Load(1);
+        Host.Run(2);
+        game.AllQuestion[1] = new QuestionModel("", 1, GameServer.Url + "1-2-music.wav", GameServer.Url + "missing.wav", new string[4], 1);
+        Host.Run(20);
+        Assert.False(game.GamePanel.activeSelf);
         Assert.True(game.ErrorPanel.activeSelf);
 
         Application.internetReachability = NetworkReachability.NotReachable;
@@ -283,7 +301,7 @@ public class GameTests
         string share = AndroidJavaObject.startedActivity.ToString();
         Assert.Contains("EXTRA_STREAM, parse(file://" + Path.Combine(Application.persistentDataPath, "screenshot.png"), share);
         Assert.Contains("EXTRA_TEXT, Can YOU beat my score?", share);
-        Assert.Contains("setType(image/jpeg), Share your new score", share);
+        Assert.Contains("setType(image/png), Share your new score", share);
         Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "screenshot.png")));
 
         AndroidJavaObject.startedActivity = null;
