@@ -102,7 +102,6 @@ public class ButtonController : MonoBehaviour
     /// </summary>
     bool tryAgain = false;
 
-    private WWW www;
     /// <summary>
     /// Counts coins landed since the last leaderboard write; a write happens when it reaches 5.
     /// </summary>
