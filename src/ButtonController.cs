@@ -72,9 +72,10 @@ public class ButtonController : MonoBehaviour
     private AdManager adManager;
 
     /// <summary>
-    /// p counts extra questions preloaded at startup; correctAns drives the "n/total" level label.
+    /// preloadCount counts extra questions preloaded at startup; correctAns drives the "n/total"
+    /// level label.
     /// </summary>
-    private int correctAns = 0, p = 0, QuestionsStartCount, startCounter;
+    private int correctAns = 0, preloadCount = 0, QuestionsStartCount, startCounter;
 
     public Text ScoreText;
 
@@ -92,10 +93,10 @@ public class ButtonController : MonoBehaviour
     public string serverUrl = "https://calreto.example/app/";
 
     /// <summary>
-    /// _index is the furthest question whose audio download has been started, ahead of
+    /// downloadIndex is the furthest question whose audio download has been started, ahead of
     /// currentIndex.
     /// </summary>
-    int randomNumber, _index = 0;
+    int randomNumber, downloadIndex = 0;
     /// <summary>
     /// Shared by every download coroutine: one failure triggers one retry, a second shows
     /// ErrorPanel.
@@ -105,7 +106,7 @@ public class ButtonController : MonoBehaviour
     /// <summary>
     /// Counts coins landed since the last leaderboard write; a write happens when it reaches 5.
     /// </summary>
-    private int z;
+    private int coinsSinceWrite;
 
     private void Awake()
     {
@@ -266,10 +267,10 @@ public class ButtonController : MonoBehaviour
                     // and a music step.
                     LoadignSlider.maxValue = 6;
                     // Saved progress for this category is stored under the category id as key.
-                    _index = PlayerPrefs.GetInt(catId.ToString(), 0);
-                    if (_index < AllQuestion.Count)
+                    downloadIndex = PlayerPrefs.GetInt(catId.ToString(), 0);
+                    if (downloadIndex < AllQuestion.Count)
                     {
-                        StartCoroutine(DownloadData(AllQuestion[_index].WhistleUrl, "w", _index));
+                        StartCoroutine(DownloadData(AllQuestion[downloadIndex].WhistleUrl, "w", downloadIndex));
                     }
                     else
                     {
@@ -293,7 +294,7 @@ public class ButtonController : MonoBehaviour
 
     /// <summary>
     /// Chains downloads: each whistle ("w") is followed by its music ("m"), then by the next
-    /// question, until p reaches 3 or the list ends.
+    /// question, until preloadCount reaches 3 or the list ends.
     /// </summary>
     IEnumerator DownloadData(string url, string type, int index)
     {
@@ -333,20 +334,20 @@ public class ButtonController : MonoBehaviour
                 if (type == "w")
                 {
                     AllQuestion[index].whistleAudio1 = www.GetAudioClip();
-                    // Follows _index, not index; the two match because _index changes only after a
-                    // music step.
-                    StartCoroutine(DownloadData(AllQuestion[_index].MusicUrl1, "m", _index));
+                    // Follows downloadIndex, not index; the two match because downloadIndex changes
+                    // only after a music step.
+                    StartCoroutine(DownloadData(AllQuestion[downloadIndex].MusicUrl1, "m", downloadIndex));
                 }
                 else if(type == "m")
                 {
                     AllQuestion[index].musicAudio1 = www.GetAudioClip();
-                    // Example: start at 0, p goes 0→3, so questions 0..3 are loaded before play
-                    // starts.
-                    if (p < 3 && _index < AllQuestion.Count - 1)
+                    // Example: start at 0, preloadCount goes 0→3, so questions 0..3 are loaded
+                    // before play starts.
+                    if (preloadCount < 3 && downloadIndex < AllQuestion.Count - 1)
                     {
-                        p++;
-                        _index++;
-                        StartCoroutine(DownloadData(AllQuestion[_index].WhistleUrl, "w", _index));
+                        preloadCount++;
+                        downloadIndex++;
+                        StartCoroutine(DownloadData(AllQuestion[downloadIndex].WhistleUrl, "w", downloadIndex));
                     }
                     else
                     {
@@ -438,10 +439,10 @@ public class ButtonController : MonoBehaviour
 
                     // Prefetches one question ahead of those already loaded each time a question
                     // is shown.
-                    if (AllQuestion.Count > 0 && _index < AllQuestion.Count - 1)
+                    if (AllQuestion.Count > 0 && downloadIndex < AllQuestion.Count - 1)
                     {
-                        ++_index;
-                        StartCoroutine(DownloadOnlyOne(AllQuestion[_index].MusicUrl1, "m", _index));
+                        ++downloadIndex;
+                        StartCoroutine(DownloadOnlyOne(AllQuestion[downloadIndex].MusicUrl1, "m", downloadIndex));
                     }
             }
             else
@@ -669,9 +670,9 @@ public class ButtonController : MonoBehaviour
         else
         {
             if (score == 1)
-                z++;
+                coinsSinceWrite++;
             else
-                z = 5;
+                coinsSinceWrite = 5;
 
             Data.Score += score;
             ScoreText.text = Data.Score.ToString();
@@ -683,7 +684,7 @@ public class ButtonController : MonoBehaviour
                 EmptyCoinPanel.SetActive(true);
             }
 
-            if (z == 5)
+            if (coinsSinceWrite == 5)
             {
                 if (FB.IsLoggedIn && PlayerPrefs.GetString("user_id") != "noID")
                 {
@@ -691,7 +692,7 @@ public class ButtonController : MonoBehaviour
                         PlayerPrefs.GetString("user_email"), Data.Score.ToString());
                 }
 
-                z = 0;
+                coinsSinceWrite = 0;
             }
 
             PlayerPrefs.SetInt("score", Data.Score);
