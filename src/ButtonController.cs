@@ -239,7 +239,6 @@ public class ButtonController : MonoBehaviour
             }
             else
             {
-                byte[] results = www.downloadHandler.data;
                 JSONNode N = JSON.Parse(www.downloadHandler.text);
                 for (int i = 0; i < N.Count; i++)
                 {
