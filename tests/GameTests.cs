@@ -10,7 +10,8 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// One test a job, through ButtonController as the Game scene joins it, against the stand-in server.
+/// The game as a player meets it, through ButtonController as the Game scene joins it, against the
+/// stand-in server.
 /// </summary>
 public class GameTests
 {
