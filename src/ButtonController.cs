@@ -8,10 +8,6 @@ using UnityEngine.Networking;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
-internal class choosedCategory
-{
-}
-
 /// <summary>
 /// Drives one quiz round for the category picked in the menu: loads its question list, preloads
 /// audio, shuffles answers, and tracks score and progress in PlayerPrefs keyed by the category id.
